@@ -1,0 +1,444 @@
+using System;
+using System.Text;
+using System.Diagnostics;
+using System.Windows.Forms;
+using System.IO;
+using System.Threading;
+using Excel = NPOI.SS.UserModel;
+using System.Net.Sockets;
+using System.Management;
+using NPOI.HSSF.UserModel;
+using NPOI.XSSF.UserModel;
+
+namespace F12temp
+{    
+    public partial class frmMainIFS : Form
+    {         
+        /// <summary>
+        /// Check the entries in Machine Parameter Table. If anything is wrong, a alert window will pop up to notify user
+        /// </summary>
+        private int CheckMachineGrid(DataGridView Grid, ParameterModule p)
+        {           
+            tabStruct[] tab = Machine_Table;
+            string strTemp;
+            UInt32 hexTemp, year, month, day, uTemp;
+            string[] strTempArray;
+            int i, ret;
+            byte[] bufTest;
+
+            try
+            {
+                // Grid row i is matched to Machine_Table[i] purely by position, so the grid rows
+                // must follow the table order. If the grid has more rows than the table, the index
+                // throws and the user sees the generic input error.
+                for (i = 0; i < Grid.Rows.Count; i++)
+                {           
+                    // A cell whose Value is null throws here. That is caught below and reported as
+                    // wrong input.
+                    strTemp = Grid.Rows[i].Cells[0].Value.ToString();
+                    switch (tab[i].strFlag)
+                    {
+                        case "Buzzer Value":
+                            // Only an exact match with str_OnOff[0] stores 0. Any other text,
+                            // including unrecognised text, stores 5.
+                            pmSave.MachineParameter.lSysBuzzerVol = (strTemp == str_OnOff[0]) ? (UInt32)0 : (UInt32)5;
+                            break;
+                        case "Temperature Unit":
+                            // When the text matches no entry in the list, the loop ends without
+                            // assigning, so the field keeps its previous value and no error is
+                            // shown. The other lookup loops behave the same way.
+                            for (uTemp = 0; uTemp < str_TU.Length; uTemp++)
+                            {
+                                if (strTemp == str_TU[uTemp])
+                                {
+                                    pmSave.MachineParameter.lTempValueUnit = uTemp;
+                                    break;
+                                }
+                            }
+                            break;
+                        case "Language":
+                            for (uTemp = 0; uTemp < str_Language.Length; uTemp++)
+                            {
+                                if (strTemp == str_Language[uTemp])
+                                {
+                                    pmSave.MachineParameter.lCurLangType = uTemp;
+                                    break;
+                                }
+                            }
+                            break;
+                        case "Monitor Position":
+                            for (uTemp = 0; uTemp < str_MP.Length; uTemp++)
+                            {
+                                if (strTemp == str_MP[uTemp])
+                                {
+                                    pmSave.MachineParameter.lCurMonitorPos = uTemp;
+                                    break;
+                                }
+                            }
+                            break;
+                        case "Dust Check":
+                            for (uTemp = 0; uTemp < str_OnOff.Length; uTemp++)
+                            {
+                                if (strTemp == str_OnOff[uTemp])
+                                {
+                                    pmSave.MachineParameter.lOpenDustCheck = uTemp;
+                                    break;
+                                }
+                            }
+                            break;
+
+                        case "Password Lock":
+                            for (uTemp = 0; uTemp < str_OnOff.Length; uTemp++)
+                            {
+                                if (strTemp == str_OnOff[uTemp])
+                                {
+                                    pmSave.MachineParameter.lOpenPasswordLock = uTemp;                                    
+                                    break;
+                                }
+                            }
+                            break;                            
+
+                        case "Monitor Shutdown":
+                            // An empty, non-numeric, negative or larger-than-UInt32 entry throws
+                            // here, which aborts the whole check.
+                            pmSave.MachineParameter.lMonitorShutDown = Convert.ToUInt32(strTemp);
+                            break;
+
+                        case "Machine Shutdown":
+                            pmSave.MachineParameter.lMachineShutDown = Convert.ToUInt32(strTemp);
+                            break;
+
+                        case "Kpad Light Shutdown":
+                            pmSave.MachineParameter.lKeypadLightShutDown = Convert.ToUInt32(strTemp);
+                            break;
+
+                        case "Password":
+                            pmSave.MachineParameter.lSysPassWord = Convert.ToUInt32(strTemp);                            
+                            break;                           
+                            
+                        case "Auto Heater":
+                            for (uTemp = 0; uTemp < str_OnOff.Length; uTemp++)
+                            {
+                                if (strTemp == str_OnOff[uTemp])
+                                {
+                                    pmSave.MachineParameter.lAutoHeaterOn = uTemp;                                   
+                                    break;
+                                }
+                            }
+                            break;
+
+                        case "Electrode Caution":
+                            pmSave.MachineParameter.lElecCautionCnt = Convert.ToUInt32(strTemp);
+                            break;
+
+                        case "Electrode Warning":
+                            pmSave.MachineParameter.lElecWarningCnt = Convert.ToUInt32(strTemp);
+                            break;
+
+                        case "Last Maintenance":                           
+                            // The date text must split into at least three numeric parts on '-'.
+                            // Fewer parts throw, and any extra parts are ignored.
+                            strTempArray = strTemp.Split('-');
+                            year = Convert.ToUInt32(strTempArray[0]);
+                            month = Convert.ToUInt32(strTempArray[1]);
+                            day = Convert.ToUInt32(strTempArray[2]);
+                            hexTemp = pmSave.MachineParameter.lMaintLastClock;
+                            // Keep only the low 11 bits and then overwrite the date fields. The
+                            // packing is year in bits 20-31, month in bits 16-19 and day in bits
+                            // 11-15. For 2023-5-17 that is (0x7E7 << 20) | (5 << 16) | (17 << 11)
+                            // = 0x7E758800, plus the preserved low bits. The masks silently drop
+                            // overflow, so a month of 16 becomes 0 and a year above 4095 loses its
+                            // high bits; no error is raised.
+                            hexTemp &= 0x7FF;                            
+                            hexTemp |= ((year << 20) & 0xFFF00000) | ((month << 16) & 0xF0000) | ((day << 11) & 0xF800);
+                            pmSave.MachineParameter.lMaintLastClock = hexTemp;
+                            break;
+
+                        case "First Maintenance":
+                            strTempArray = strTemp.Split('-');
+                            year = Convert.ToUInt32(strTempArray[0]);
+                            month = Convert.ToUInt32(strTempArray[1]);
+                            day = Convert.ToUInt32(strTempArray[2]);
+                            hexTemp = pmSave.MachineParameter.lMaintFirstClock;
+                            hexTemp &= 0x7FF;
+                            hexTemp |= ((year << 20) & 0xFFF00000) | ((month << 16) & 0xF0000) | ((day << 11) & 0xF800);
+                            pmSave.MachineParameter.lMaintFirstClock = hexTemp;
+
+                            break;
+                        case "Lang Flag 0":
+                            // This entry is parsed as hexadecimal text, unlike the decimal fields.
+                            pmSave.MachineParameter.lLangFlag0 = Convert.ToUInt32(strTemp, 16);                            
+                            break;
+
+                        case "Lang Flag 1":
+                            pmSave.MachineParameter.lLangFlag1 =Convert.ToUInt32(strTemp, 16);
+                            break;                            
+
+                        case "Software Version":
+                            // The text is read as a decimal number and stored in BCD form via
+                            // IntToBcd.
+                            pmSave.MachineParameter.lSoftVerNum = IntToBcd(Convert.ToUInt32(strTemp));//由hex变为Bcd
+                            break;
+
+                        case "Parameter Version":
+                            pmSave.MachineParameter.lParaVerNum = IntToBcd(Convert.ToUInt32(strTemp));//由hex变为Bcd
+                            break;
+
+                        case "SerialLockFlag2":
+                            // Convert.ToByte accepts only 0-255; anything else throws and is
+                            // reported as wrong input.
+                            pmSave.MachineParameter.bSerialLockFlag2 = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Maintain Count":
+                            pmSave.MachineParameter.lMaintCount = Convert.ToUInt32(strTemp);
+                            break;
+
+                        case "MaintFactoryLeave":
+                            strTempArray = strTemp.Split('-');
+                            year = Convert.ToUInt32(strTempArray[0]);
+                            month = Convert.ToUInt32(strTempArray[1]);
+                            day = Convert.ToUInt32(strTempArray[2]);
+
+                            hexTemp = pmSave.MachineParameter.lMaintFactoryLeave;
+                            hexTemp &= 0x7FF;                            
+                            hexTemp |= ((year << 20) & 0xFFF00000) | ((month << 16) & 0xF0000) | ((day << 11) & 0xF800);
+                            pmSave.MachineParameter.lMaintFactoryLeave = hexTemp;
+
+                            break;
+                        case "Sm80 Flag":
+                            for (uTemp = 0; uTemp < str_Sm80.Length; uTemp++)
+                            {
+                                if (strTemp == str_Sm80[uTemp])
+                                {
+                                    // The first list entry stores 0xA5 and any other matched entry
+                                    // stores 0xFF. With no match, the flag is left unchanged.
+                                    pmSave.MachineParameter.bSm80Flag = (uTemp==0) ?(byte)0xA5:(byte)0xFF;
+                                    break;
+                                }
+                            }
+                            break;
+                            
+                        case "Zoom Mode":
+                            for (uTemp = 0; uTemp < str_OnOff.Length; uTemp++)
+                            {
+                                if (strTemp == str_OnOff[uTemp])
+                                {
+                                    // The index of the matched entry is stored directly as the
+                                    // byte value.
+                                    pmSave.MachineParameter.bZoomMode = (byte)uTemp; 
+                                    break;
+                                }
+                            }
+                            break;                           
+                            
+                        case "Touch Switch":
+                            for (uTemp = 0; uTemp < str_OnOff.Length; uTemp++)
+                            {
+                                if (strTemp == str_OnOff[uTemp])
+                                {
+                                    pmSave.MachineParameter.bTouchSwitch = (byte)uTemp; 
+                                    break;
+                                }
+                            }
+                            break;
+                            
+                        case "FocMot Alter Flag":
+                            for (uTemp = 0; uTemp < str_FocMotAlter.Length; uTemp++)
+                            {
+                                if (strTemp == str_FocMotAlter[uTemp])
+                                {
+                                    // The first list entry stores 0x5A and any other matched entry
+                                    // stores 0xFF. With no match, the flag is left unchanged.
+                                    pmSave.MachineParameter.bFocMotAlterFlag = (uTemp == 0) ? (byte)0x5A : (byte)0xFF;                                    
+                                    break;
+                                }
+                            }
+                            break;
+                            
+
+                        case "Reserved[0]":
+                            pmSave.MachineParameter.Reserved[0] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[1]":
+                            pmSave.MachineParameter.Reserved[1] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[2]":
+                            pmSave.MachineParameter.Reserved[2] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[3]":
+                            pmSave.MachineParameter.Reserved[3] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[4]":
+                            pmSave.MachineParameter.Reserved[4] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[5]":
+                            pmSave.MachineParameter.Reserved[5] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[6]":
+                            pmSave.MachineParameter.Reserved[6] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[7]":
+                            pmSave.MachineParameter.Reserved[7] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[8]":
+                            pmSave.MachineParameter.Reserved[8] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[9]":
+                            pmSave.MachineParameter.Reserved[9] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[10]":
+                            pmSave.MachineParameter.Reserved[10] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[11]":
+                            pmSave.MachineParameter.Reserved[11] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[12]":
+                            pmSave.MachineParameter.Reserved[12] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[13]":
+                            pmSave.MachineParameter.Reserved[13] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[14]":
+                            pmSave.MachineParameter.Reserved[14] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[15]":
+                            pmSave.MachineParameter.Reserved[15] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[16]":
+                            pmSave.MachineParameter.Reserved[16] = Convert.ToByte(strTemp);
+                            break;
+
+                        case "Reserved[17]":
+                            pmSave.MachineParameter.Reserved[17] = Convert.ToByte(strTemp);
+                            break; 
+                    }
+                }
+            }
+            catch
+            {
+                // Rows before the failing one have already been written into
+                // pmSave.MachineParameter. The record is therefore left partly updated and is not
+                // re-sealed.
+                this.ShowMsg("Input wrong, click to show the input range");
+                return -1;
+            }
+
+
+            try
+            {
+                bufTest = this.StructToBytes(pmSave.MachineParameter);
+                // The checksum covers the first 124 bytes of the serialized record, the length the
+                // device BIOS uses. It must be computed after every field above is stored, because
+                // any field written after this line would not be covered by the seal.
+                pmSave.MachineParameter.DataCrc = crc32c(bufTest, 124); //Bios计算crc处理数据是124
+
+            }
+            catch
+            {
+                this.ShowMsg("Data validation error");
+                return -1;
+            }
+           
+                       
+            // Returns 0 only when every row parsed and the checksum was stored; both failure paths
+            // return -1.
+            return 0;
+        }                
+       
+        /// <summary>
+        /// Load Sp/Temp Grid
+        /// </summary>
+        private int LoadSpTempGrid(DataGridView Grid, ParameterModule p,string langFile, bool bLoadData)
+        {
+            // The grid is cleared before the file is opened, so it stays empty if the file cannot
+            // be read.
+            Grid.Rows.Clear();
+
+            FileStream langStream = null;
+            StreamReader reader = null;
+            try
+            {
+                langStream = new FileStream(langFile, FileMode.Open, FileAccess.Read);
+
+                // The language file is decoded as UTF-8.
+                reader = new StreamReader(langStream, Encoding.GetEncoding("utf-8"));
+
+                string textLine = reader.ReadLine();
+                int nodeStart = 0;
+                int rowIndex = 0;
+                while (textLine != null)
+                {
+                    // The end marker is tested before a row is added, so the marker line itself
+                    // never becomes a row. If the marker is missing, reading continues to the end
+                    // of the file.
+                    if (textLine == "[SpTemp_Menu_End]") break;
+                    if (nodeStart == 1)
+                    {
+                        // Every line between the two markers becomes a row, blank lines included.
+                        // If the start marker is absent, no rows are added.
+                        Grid.Rows.Add();
+                        Grid.Rows[rowIndex].HeaderCell.Value = textLine;
+                        rowIndex++;
+                    }
+                    // The start marker is checked after the add step, so the marker line is not
+                    // added as a row; only the lines after it are.
+                    if (textLine == "[SpTemp_Menu]")
+                    {
+                        nodeStart = 1;
+                    }
+                    textLine = reader.ReadLine();
+                }
+            }
+            catch
+            {
+                this.ShowMsg("Open file error");
+                return -1;
+            }
+            finally
+            {
+                // The reader and stream are closed on both the success and the error path.
+                if (reader != null) reader.Close();
+                if (langStream != null) langStream.Close();
+            }
+
+            if (bLoadData)
+            {
+                // Data is filled only after the headers loaded successfully. Exceptions thrown
+                // while filling are not caught in this method.
+                this.FillSpTempGrid(Grid, p);
+            }
+
+            return 0;
+
+        }
+
+        /// <summary>
+        /// Fill Sp/Temp Grid
+        /// </summary>
+        private void FillSpTempGrid(DataGridView Grid, ParameterModule p)
+        {
+            // Each of the SP_TEMP_MAX_COL columns is filled in turn, starting from column 0.
+            for (int iCol = 0; iCol < SP_TEMP_MAX_COL; iCol++)
+            {
+                this.FillSpTempCol(Grid, p, iCol);
+            }
+        }       
+    }
+}
