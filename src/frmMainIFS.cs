@@ -9,11 +9,94 @@ using System.Net.Sockets;
 using System.Management;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
+using System.IO.Hashing;
+using System.Runtime.InteropServices;
 
 namespace F12temp
 {    
     public partial class frmMainIFS : Form
     {         
+        public const int SP_TEMP_MAX_COL = 4;
+        public const int SP_TEMP_MAX_ROW = 4;
+
+        private ParameterModule pmSave = new ParameterModule();
+
+        private string[] str_OnOff = { "Off", "On" };
+        private string[] str_TU = { "C", "F" };
+        private string[] str_Language = { "English", "Chinese" };
+        private string[] str_MP = { "Front", "Rear" };
+        private string[] str_Sm80 = { "Enable", "Disable" };
+        private string[] str_FocMotAlter = { "Enable", "Disable" };
+
+        // The rows of the Machine Parameter Table, in the order of the switch in CheckMachineGrid
+        private tabStruct[] Machine_Table =
+        {
+            new tabStruct("Buzzer Value"),
+            new tabStruct("Temperature Unit"),
+            new tabStruct("Language"),
+            new tabStruct("Monitor Position"),
+            new tabStruct("Dust Check"),
+            new tabStruct("Password Lock"),
+            new tabStruct("Monitor Shutdown"),
+            new tabStruct("Machine Shutdown"),
+            new tabStruct("Kpad Light Shutdown"),
+            new tabStruct("Password"),
+            new tabStruct("Auto Heater"),
+            new tabStruct("Electrode Caution"),
+            new tabStruct("Electrode Warning"),
+            new tabStruct("Last Maintenance"),
+            new tabStruct("First Maintenance"),
+            new tabStruct("Lang Flag 0"),
+            new tabStruct("Lang Flag 1"),
+            new tabStruct("Software Version"),
+            new tabStruct("Parameter Version"),
+            new tabStruct("SerialLockFlag2"),
+            new tabStruct("Maintain Count"),
+            new tabStruct("MaintFactoryLeave"),
+            new tabStruct("Sm80 Flag"),
+            new tabStruct("Zoom Mode"),
+            new tabStruct("Touch Switch"),
+            new tabStruct("FocMot Alter Flag"),
+            new tabStruct("Reserved[0]"),
+            new tabStruct("Reserved[1]"),
+            new tabStruct("Reserved[2]"),
+            new tabStruct("Reserved[3]"),
+            new tabStruct("Reserved[4]"),
+            new tabStruct("Reserved[5]"),
+            new tabStruct("Reserved[6]"),
+            new tabStruct("Reserved[7]"),
+            new tabStruct("Reserved[8]"),
+            new tabStruct("Reserved[9]"),
+            new tabStruct("Reserved[10]"),
+            new tabStruct("Reserved[11]"),
+            new tabStruct("Reserved[12]"),
+            new tabStruct("Reserved[13]"),
+            new tabStruct("Reserved[14]"),
+            new tabStruct("Reserved[15]"),
+            new tabStruct("Reserved[16]"),
+            new tabStruct("Reserved[17]")
+        };
+
+        public frmMainIFS()
+        {
+            InitializeComponent();
+        }
+
+        private void frmMainIFS_Load(object sender, EventArgs e)
+        {
+            for (int i = 0; i < Machine_Table.Length; i++)
+            {
+                dgvMachine.Rows.Add();
+                dgvMachine.Rows[i].HeaderCell.Value = Machine_Table[i].strFlag;
+            }
+            this.LoadSpTempGrid(dgvSpTemp, pmSave, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language", "English.txt"), true);
+        }
+
+        private void btnCheck_Click(object sender, EventArgs e)
+        {
+            this.CheckMachineGrid(dgvMachine, pmSave);
+        }
+
         /// <summary>
         /// Check the entries in Machine Parameter Table. If anything is wrong, a alert window will pop up to notify user
         /// </summary>
@@ -440,5 +523,53 @@ namespace F12temp
                 this.FillSpTempCol(Grid, p, iCol);
             }
         }       
+
+        /// <summary>
+        /// Fill one column of the Sp/Temp Grid
+        /// </summary>
+        private void FillSpTempCol(DataGridView Grid, ParameterModule p, int iCol)
+        {
+            for (int iRow = 0; iRow < Grid.Rows.Count; iRow++)
+            {
+                Grid.Rows[iRow].Cells[iCol].Value = p.SpTempParameter[iCol, iRow];
+            }
+        }
+
+        private void ShowMsg(string strMsg)
+        {
+            MessageBox.Show(strMsg);
+        }
+
+        private byte[] StructToBytes(object structObj)
+        {
+            int size = Marshal.SizeOf(structObj);
+            byte[] bytes = new byte[size];
+            IntPtr structPtr = Marshal.AllocHGlobal(size);
+            Marshal.StructureToPtr(structObj, structPtr, false);
+            Marshal.Copy(structPtr, bytes, 0, size);
+            Marshal.FreeHGlobal(structPtr);
+            return bytes;
+        }
+
+        private UInt32 crc32c(byte[] buf, int len)
+        {
+            Crc32 crc = new Crc32(Crc32ParameterSet.Crc32C);
+            crc.Append(new ReadOnlySpan<byte>(buf, 0, len));
+            return crc.GetCurrentHashAsUInt32();
+        }
+
+        /// <summary>
+        /// The decimal digits as BCD nibbles: 123 gives 0x123
+        /// </summary>
+        private UInt32 IntToBcd(UInt32 value)
+        {
+            UInt32 bcd = 0;
+            for (int shift = 0; value > 0; shift += 4)
+            {
+                bcd |= (value % 10) << shift;
+                value /= 10;
+            }
+            return bcd;
+        }
     }
 }
