@@ -89,6 +89,7 @@ namespace F12temp
                 dgvMachine.Rows.Add();
                 dgvMachine.Rows[i].HeaderCell.Value = Machine_Table[i].strFlag;
             }
+            // The program's own folder; under a test host, Application.StartupPath is the host's
             this.LoadSpTempGrid(dgvSpTemp, pmSave, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language", "English.txt"), true);
         }
 
