@@ -107,7 +107,7 @@ namespace F12temp
             string strTemp;
             UInt32 hexTemp, year, month, day, uTemp;
             string[] strTempArray;
-            int i, ret;
+            int i;
             byte[] bufTest;
 
             try
