@@ -103,7 +103,6 @@ namespace F12temp
         /// </summary>
         private int CheckMachineGrid(DataGridView Grid, ParameterModule p)
         {           
-            tabStruct[] tab = Machine_Table;
             string strTemp;
             UInt32 hexTemp, year, month, day, uTemp;
             string[] strTempArray;
@@ -120,7 +119,7 @@ namespace F12temp
                     // A cell whose Value is null throws here. That is caught below and reported as
                     // wrong input.
                     strTemp = Grid.Rows[i].Cells[0].Value.ToString();
-                    switch (tab[i].strFlag)
+                    switch (Machine_Table[i].strFlag)
                     {
                         case "Buzzer Value":
                             // Only an exact match with str_OnOff[0] stores 0. Any other text,
