@@ -107,7 +107,6 @@ namespace F12temp
             UInt32 hexTemp, year, month, day, uTemp;
             string[] strTempArray;
             int i;
-            byte[] bufTest;
 
             try
             {
@@ -426,11 +425,10 @@ namespace F12temp
 
             try
             {
-                bufTest = this.StructToBytes(pmSave.MachineParameter);
                 // The checksum covers the first 124 bytes of the serialized record, the length the
                 // device BIOS uses. It must be computed after every field above is stored, because
                 // any field written after this line would not be covered by the seal.
-                pmSave.MachineParameter.DataCrc = crc32c(bufTest, 124); //Bios计算crc处理数据是124
+                pmSave.MachineParameter.DataCrc = crc32c(this.StructToBytes(pmSave.MachineParameter), 124); //Bios计算crc处理数据是124
 
             }
             catch
